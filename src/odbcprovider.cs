@@ -1,0 +1,48 @@
+using System.Data;
+using System.Collections;
+using System.Data.Odbc;
+
+namespace DBUtility.Data
+{
+    public class OdbcProvider : DefaultProvider
+    {
+        public OdbcProvider(string ConnString)
+        {
+            Conn = new OdbcConnection(ConnString);
+        }
+
+        public override IDbDataAdapter GetNullDataAdapter()
+        {
+            return new OdbcDataAdapter();
+        }
+
+        protected override void FillTable(IDbDataAdapter da, DataTable mDataTable)
+        {
+            ((OdbcDataAdapter)da).Fill(mDataTable);
+        }
+        
+        protected override int GetReturnValue()
+        {
+            // Relies on SetParams having added the "returnValue" parameter; the cast fails if the
+            // value is DBNull or not an int.
+            return (int)(((OdbcCommand)Cmd).Parameters["returnValue"].Value);
+        }
+
+        protected override void SetParams()
+        {
+            Cmd.Parameters.Clear();
+            // A null CommandParams is treated as empty so a stored procedure still gets its
+            // return-value parameter.
+            IDictionaryEnumerator e = (CommandParams ?? new Hashtable()).GetEnumerator();
+            while (e.MoveNext())
+            {
+                ((OdbcCommand)Cmd).Parameters.Add(e.Key.ToString(), e.Value);
+            }
+            // Added last so it follows every caller parameter in the collection.
+            OdbcParameter rreturnValue = new OdbcParameter();
+            rreturnValue.ParameterName = "returnValue";
+            rreturnValue.Direction = ParameterDirection.ReturnValue;
+            ((OdbcCommand)Cmd).Parameters.Add(rreturnValue);
+        }
+    }
+}

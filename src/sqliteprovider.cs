@@ -1,0 +1,48 @@
+using System.Data;
+using System.Collections;
+using System.Data.SQLite;
+
+namespace DBUtility.Data
+{
+    class SQLiteProvider : DefaultProvider
+    {
+        public SQLiteProvider(string ConnString)
+        {
+            this.Conn = new SQLiteConnection(ConnString);
+        }
+
+        public override IDbDataAdapter GetNullDataAdapter()
+        {
+            return new SQLiteDataAdapter();
+        }
+
+        protected override void FillTable(IDbDataAdapter da, DataTable mDataTable)
+        {
+            ((SQLiteDataAdapter)da).Fill(mDataTable);
+        }
+
+        protected override int GetReturnValue()
+        {
+            // Relies on SetParams having added the "returnValue" parameter; the cast fails if the
+            // value is DBNull or not an int.
+            return (int)(((SQLiteCommand)Cmd).Parameters["returnValue"].Value);
+        }
+
+        protected override void SetParams()
+        {
+            Cmd.Parameters.Clear();
+            // A null CommandParams is treated as empty so a stored procedure still gets its
+            // return-value parameter.
+            IDictionaryEnumerator e = (CommandParams ?? new Hashtable()).GetEnumerator();
+            while (e.MoveNext())
+            {
+                ((SQLiteCommand)Cmd).Parameters.AddWithValue(e.Key.ToString(), e.Value);
+            }
+            // Added last so it follows every caller parameter in the collection.
+            SQLiteParameter rreturnValue = new SQLiteParameter();
+            rreturnValue.ParameterName = "returnValue";
+            rreturnValue.Direction = ParameterDirection.ReturnValue;
+            ((SQLiteCommand)Cmd).Parameters.Add(rreturnValue);
+        }
+    }
+}
