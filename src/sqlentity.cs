@@ -44,9 +44,8 @@ namespace DBUtility.Data
                 {
                     XmlElement tmpElement = xmlDoc.CreateElement("add");
                     tmpElement.SetAttribute("key", k.ToString());
-                    // A null value throws NullReferenceException here, so the notification fails
-                    // after the command has already run.
-                    tmpElement.SetAttribute("value", ht[k].ToString());
+                    // A null value gives an empty attribute, as DBNull does.
+                    tmpElement.SetAttribute("value", System.Convert.ToString(ht[k]));
                     rootElement.AppendChild(tmpElement);
                 }
                 return xmlDoc.OuterXml.ToString();

@@ -23,8 +23,8 @@ namespace DBUtility.Data
 
         protected override int GetReturnValue()
         {
-            // Relies on SetParams having added the "returnValue" parameter; the cast fails if the
-            // value is DBNull or not an int.
+            // Never reached: SQLite has no stored procedures, and SQLiteCommand refuses
+            // CommandType.StoredProcedure before anything runs.
             return (int)(((SQLiteCommand)Cmd).Parameters["returnValue"].Value);
         }
 
@@ -38,11 +38,6 @@ namespace DBUtility.Data
             {
                 ((SQLiteCommand)Cmd).Parameters.AddWithValue(e.Key.ToString(), e.Value);
             }
-            // Added last so it follows every caller parameter in the collection.
-            SQLiteParameter rreturnValue = new SQLiteParameter();
-            rreturnValue.ParameterName = "returnValue";
-            rreturnValue.Direction = ParameterDirection.ReturnValue;
-            ((SQLiteCommand)Cmd).Parameters.Add(rreturnValue);
         }
     }
 }

@@ -36,7 +36,7 @@ namespace DBUtility.Data
             IDictionaryEnumerator e = (CommandParams ?? new Hashtable()).GetEnumerator();
             while (e.MoveNext())
             {
-                ((SqlCommand)Cmd).Parameters.Add(e.Key.ToString(), e.Value);
+                ((SqlCommand)Cmd).Parameters.AddWithValue(e.Key.ToString(), e.Value);
             }
             // Added last so it follows every caller parameter in the collection.
             SqlParameter rreturnValue = new SqlParameter();
