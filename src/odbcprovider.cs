@@ -42,6 +42,7 @@ namespace DBUtility.Data
             OdbcParameter rreturnValue = new OdbcParameter();
             rreturnValue.ParameterName = "returnValue";
             rreturnValue.Direction = ParameterDirection.ReturnValue;
+            rreturnValue.OdbcType = OdbcType.Int;
             ((OdbcCommand)Cmd).Parameters.Add(rreturnValue);
         }
     }

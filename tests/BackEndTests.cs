@@ -46,5 +46,34 @@ namespace DBUtility.Tests
 		{
 			RoundTrip(DataFactory.GetInstance(DataProvider.OleDb, "Provider=Microsoft.ACE.OLEDB.12.0;" + SQLiteTests.NewFile()), "@name");
 		}
+
+		private static ICommonAccess Odbc()
+		{
+			return DataFactory.GetInstance(DataProvider.Odbc, Environment.GetEnvironmentVariable("DBUTILITY_ODBC"));
+		}
+
+		[Fact]
+		public void OdbcRoundTrip()
+		{
+			RoundTrip(Odbc(), "?");
+		}
+
+		[Fact]
+		public void OdbcStoredProcedureGivesItsOutValue()
+		{
+			ICommonAccess ca = Odbc();
+			ca.CommandString = "CREATE TABLE sp_item (id INT)";
+			ca.RunSql();
+			ca.CommandString = "CREATE FUNCTION add_item(p_id INT, OUT n INT) AS $$ INSERT INTO sp_item VALUES (p_id); SELECT p_id * 10 $$ LANGUAGE sql";
+			ca.RunSql();
+			ca.IsStoredProcedure = true;
+			ca.CommandString = "{call add_item(?, ?)}";
+			ca.CommandParams = new Hashtable { { "p_id", 5 } };
+			Assert.Equal(50, ca.RunSql());
+			ca.IsStoredProcedure = false;
+			ca.CommandParams = null;
+			ca.CommandString = "SELECT id FROM sp_item";
+			Assert.Equal(5, ca.GetScalar());
+		}
 	}
 }
