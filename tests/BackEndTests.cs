@@ -61,19 +61,42 @@ namespace DBUtility.Tests
 		[Fact]
 		public void OdbcStoredProcedureGivesItsOutValue()
 		{
-			ICommonAccess ca = Odbc();
-			ca.CommandString = "CREATE TABLE sp_item (id INT)";
-			ca.RunSql();
-			ca.CommandString = "CREATE FUNCTION add_item(p_id INT, OUT n INT) AS $$ INSERT INTO sp_item VALUES (p_id); SELECT p_id * 10 $$ LANGUAGE sql";
-			ca.RunSql();
-			ca.IsStoredProcedure = true;
-			ca.CommandString = "{call add_item(?, ?)}";
-			ca.CommandParams = new Hashtable { { "p_id", 5 } };
-			Assert.Equal(50, ca.RunSql());
-			ca.IsStoredProcedure = false;
-			ca.CommandParams = null;
-			ca.CommandString = "SELECT id FROM sp_item";
-			Assert.Equal(5, ca.GetScalar());
+			StoredProcedure(Odbc(), "CREATE FUNCTION add_item(p_id INT, OUT n INT) AS $$ INSERT INTO sp_item VALUES (p_id); SELECT p_id * 10 $$ LANGUAGE sql", "{call add_item(?, ?)}", 50);
+		}
+
+		[Fact]
+		public void SqlIsTheDefaultBackEnd()
+		{
+			string connString = DataConfig.DefaultConnString;
+			DataConfig.DefaultConnString = Environment.GetEnvironmentVariable("DBUTILITY_SQL");
+			ICommonAccess ca = DataFactory.GetInstance();
+			DataConfig.DefaultConnString = connString;
+			RoundTrip(ca, "@name");
+		}
+
+		[Fact]
+		public void SqlStoredProcedureGivesItsReturnValue()
+		{
+			StoredProcedure(DataFactory.GetInstance(DataProvider.Sql, Environment.GetEnvironmentVariable("DBUTILITY_SQL")), "CREATE PROCEDURE add_item @id INT AS INSERT INTO sp_item VALUES (@id); RETURN (SELECT COUNT(*) FROM sp_item)", "add_item", 1);
+		}
+
+		/// <summary>
+		/// Creates a procedure that writes its parameter to a new table, calls it, and reads the row.
+		/// </summary>
+		private static void StoredProcedure(ICommonAccess pAccess, string pCreate, string pCall, int pReturn)
+		{
+			pAccess.CommandString = "CREATE TABLE sp_item (id INT)";
+			pAccess.RunSql();
+			pAccess.CommandString = pCreate;
+			pAccess.RunSql();
+			pAccess.IsStoredProcedure = true;
+			pAccess.CommandString = pCall;
+			pAccess.CommandParams = new Hashtable { { "@id", 5 } };
+			Assert.Equal(pReturn, pAccess.RunSql());
+			pAccess.IsStoredProcedure = false;
+			pAccess.CommandParams = null;
+			pAccess.CommandString = "SELECT id FROM sp_item";
+			Assert.Equal(5, pAccess.GetScalar());
 		}
 	}
 }
