@@ -2,7 +2,6 @@
 // src/oledbprovider.cs calls, running each command on the SQLite file named by Data Source.
 using System.Data.Common;
 using DBUtility.Data.Stubs;
-using Microsoft.Data.Sqlite;
 
 namespace System.Data.OleDb
 {
@@ -23,13 +22,5 @@ namespace System.Data.OleDb
 
 	public class OleDbDataAdapter : DbDataAdapter
 	{
-	}
-
-	public static class OleDbParameterCollectionExtensions
-	{
-		public static SqliteParameter Add(this SqliteParameterCollection pParams, string pName, object pValue)
-		{
-			return pParams.AddWithValue(pName, pValue);
-		}
 	}
 }

@@ -48,3 +48,18 @@ namespace DBUtility.Data.Stubs
 		}
 	}
 }
+
+namespace DBUtility.Data
+{
+	public static class StandInParameterCollectionExtensions
+	{
+		/// <summary>
+		/// The Parameters.Add(name, value) that the Oracle and OLE DB providers call, in their own
+		/// namespace so that both find it.
+		/// </summary>
+		public static SqliteParameter Add(this SqliteParameterCollection pParams, string pName, object pValue)
+		{
+			return pParams.AddWithValue(pName, pValue);
+		}
+	}
+}
