@@ -69,13 +69,13 @@ void Answer(BinaryWriter w, byte pType, byte[] pData)
 	if (pType == 0x12)
 	{
 		// PRELOGIN: version, encryption not supported.
-		w.Write(Convert.FromHexString("00000B000601001100 01FF0F0010390000 02".Replace(" ", "")));
+		w.Write(Convert.FromHexString("00000B000601001100" + "01" + "FF" + "0F0010390000" + "02"));
 		return;
 	}
 	if (pType == 0x10)
 	{
 		// LOGIN7: collation ENVCHANGE, LOGINACK, DONE.
-		w.Write(Convert.FromHexString("E30800070509 04D0003400 AD3200 0174000004 14".Replace(" ", "")));
+		w.Write(Convert.FromHexString("E3080007050904D0003400" + "AD3200017400000414"));
 		w.Write(Encoding.Unicode.GetBytes("Microsoft SQL Server"));
 		w.Write(Convert.FromHexString("0F001039"));
 		Done(w, 0xFD, 0, -1);
