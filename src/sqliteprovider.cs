@@ -31,8 +31,7 @@ namespace DBUtility.Data
         protected override void SetParams()
         {
             Cmd.Parameters.Clear();
-            // A null CommandParams is treated as empty so a stored procedure still gets its
-            // return-value parameter.
+            // A null CommandParams is treated as empty.
             IDictionaryEnumerator e = (CommandParams ?? new Hashtable()).GetEnumerator();
             while (e.MoveNext())
             {
