@@ -75,7 +75,9 @@ void Answer(BinaryWriter w, byte pType, byte[] pData)
 	if (pType == 0x10)
 	{
 		// LOGIN7: collation ENVCHANGE, LOGINACK, DONE.
-		w.Write(Convert.FromHexString("E3080007050904D0003400" + "AD3200017400000414"));
+		w.Write(Convert.FromHexString("E308000705"));
+		w.Write(collation);
+		w.Write(Convert.FromHexString("00" + "AD3200017400000414"));
 		w.Write(Encoding.Unicode.GetBytes("Microsoft SQL Server"));
 		w.Write(Convert.FromHexString("0F001039"));
 		Done(w, 0xFD, 0, -1);
