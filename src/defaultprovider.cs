@@ -114,8 +114,10 @@ namespace DBUtility.Data
                 Cmd.CommandType = CommandType.Text;
             }
 
-            // Stored procedures always get parameters set, even with no CommandParams, so the
-            // return-value parameter is added for RunSql to read.
+            // Each command starts without the previous call's parameters. Stored procedures always
+            // get parameters set, even with no CommandParams, so the return-value parameter is
+            // added for RunSql to read.
+            Cmd.Parameters.Clear();
             if (m_CommandParams != null || m_IsStoredProcedure == true)
             {
                 SetParams();

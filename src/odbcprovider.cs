@@ -32,18 +32,22 @@ namespace DBUtility.Data
         {
             Cmd.Parameters.Clear();
             // A null CommandParams is treated as empty so a stored procedure still gets its
-            // return-value parameter.
-            IDictionaryEnumerator e = (CommandParams ?? new Hashtable()).GetEnumerator();
+            // return-value parameter. They are bound in key order, as ODBC binds by position
+            // and a Hashtable keeps no order.
+            IDictionaryEnumerator e = new SortedList(CommandParams ?? new Hashtable()).GetEnumerator();
             while (e.MoveNext())
             {
                 ((OdbcCommand)Cmd).Parameters.Add(e.Key.ToString(), e.Value);
             }
-            // Added last so it follows every caller parameter in the collection.
+            // Only a stored procedure call has a marker for the return value, and it comes first.
             OdbcParameter rreturnValue = new OdbcParameter();
             rreturnValue.ParameterName = "returnValue";
             rreturnValue.Direction = ParameterDirection.ReturnValue;
             rreturnValue.OdbcType = OdbcType.Int;
-            ((OdbcCommand)Cmd).Parameters.Add(rreturnValue);
+            if (IsStoredProcedure)
+            {
+                ((OdbcCommand)Cmd).Parameters.Insert(0, rreturnValue);
+            }
         }
     }
 }

@@ -38,11 +38,14 @@ namespace DBUtility.Data
             {
                 ((OracleCommand)Cmd).Parameters.Add(e.Key.ToString(), e.Value);
             }
-            // Added last so it follows every caller parameter in the collection.
+            // Only a stored procedure call has a marker for the return value.
             OracleParameter rreturnValue = new OracleParameter();
             rreturnValue.ParameterName = "returnValue";
             rreturnValue.Direction = ParameterDirection.ReturnValue;
-            ((OracleCommand)Cmd).Parameters.Add(rreturnValue);
+            if (IsStoredProcedure)
+            {
+                ((OracleCommand)Cmd).Parameters.Add(rreturnValue);
+            }
         }
     }
 }

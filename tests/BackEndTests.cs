@@ -59,9 +59,18 @@ namespace DBUtility.Tests
 		}
 
 		[Fact]
-		public void OdbcStoredProcedureGivesItsOutValue()
+		public void OdbcBindsParametersInKeyOrder()
 		{
-			StoredProcedure(Odbc(), "CREATE FUNCTION add_item(p_id INT, OUT n INT) AS $$ INSERT INTO sp_item VALUES (p_id); SELECT p_id * 10 $$ LANGUAGE sql", "{call add_item(?, ?)}", 50);
+			ICommonAccess ca = Odbc();
+			ca.CommandString = "SELECT CAST(? AS VARCHAR(9)) || CAST(? AS VARCHAR(9))";
+			ca.CommandParams = new Hashtable { { 1, "a" }, { 2, "b" } };
+			Assert.Equal("ab", ca.GetScalar());
+		}
+
+		[Fact]
+		public void OdbcStoredProcedureGivesItsReturnValue()
+		{
+			StoredProcedure(Odbc(), "CREATE FUNCTION add_item(p_id INT) RETURNS INT AS $$ INSERT INTO sp_item VALUES (p_id); SELECT p_id * 10 $$ LANGUAGE sql", "{? = call add_item(?)}", 50);
 		}
 
 		[Fact]

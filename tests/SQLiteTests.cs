@@ -68,6 +68,7 @@ namespace DBUtility.Tests
 			Assert.Contains("<add key=\"@id\" value=\"3\" />", heard.Params);
 			Assert.Equal(3, Run("UPDATE item SET name = 'x'", null));
 			Assert.Equal(string.Empty, heard.Params);
+			Assert.Empty(m_Access.GetCommand().Parameters);
 		}
 
 		[Fact]
