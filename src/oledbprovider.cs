@@ -32,8 +32,8 @@ namespace DBUtility.Data
         {
             Cmd.Parameters.Clear();
             // A null CommandParams is treated as empty so a stored procedure still gets its
-            // return-value parameter. They are bound in key order, as OLE DB binds by position
-            // and a Hashtable keeps no order.
+            // return-value parameter. CommandParams is bound in key order, as OLE DB binds by
+            // position and a Hashtable keeps no order.
             IDictionaryEnumerator e = new SortedList(CommandParams ?? new Hashtable()).GetEnumerator();
             while (e.MoveNext())
             {
