@@ -40,13 +40,13 @@ namespace DBUtility.Data
                 ((OdbcCommand)Cmd).Parameters.Add(e.Key.ToString(), e.Value);
             }
             // Only a stored procedure call has a marker for the return value, and it comes first.
-            OdbcParameter rreturnValue = new OdbcParameter();
-            rreturnValue.ParameterName = "returnValue";
-            rreturnValue.Direction = ParameterDirection.ReturnValue;
-            rreturnValue.OdbcType = OdbcType.Int;
+            OdbcParameter returnValue = new OdbcParameter();
+            returnValue.ParameterName = "returnValue";
+            returnValue.Direction = ParameterDirection.ReturnValue;
+            returnValue.OdbcType = OdbcType.Int;
             if (IsStoredProcedure)
             {
-                ((OdbcCommand)Cmd).Parameters.Insert(0, rreturnValue);
+                ((OdbcCommand)Cmd).Parameters.Insert(0, returnValue);
             }
         }
     }

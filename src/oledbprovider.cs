@@ -40,12 +40,12 @@ namespace DBUtility.Data
                 ((OleDbCommand)Cmd).Parameters.Add(e.Key.ToString(), e.Value);
             }
             // Only a stored procedure call has a marker for the return value, and it comes first.
-            OleDbParameter rreturnValue = new OleDbParameter();
-            rreturnValue.ParameterName = "returnValue";
-            rreturnValue.Direction = ParameterDirection.ReturnValue;
+            OleDbParameter returnValue = new OleDbParameter();
+            returnValue.ParameterName = "returnValue";
+            returnValue.Direction = ParameterDirection.ReturnValue;
             if (IsStoredProcedure)
             {
-                ((OleDbCommand)Cmd).Parameters.Insert(0, rreturnValue);
+                ((OleDbCommand)Cmd).Parameters.Insert(0, returnValue);
             }
         }
     }

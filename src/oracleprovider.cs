@@ -39,12 +39,12 @@ namespace DBUtility.Data
                 ((OracleCommand)Cmd).Parameters.Add(e.Key.ToString(), e.Value);
             }
             // Only a stored procedure call has a marker for the return value.
-            OracleParameter rreturnValue = new OracleParameter();
-            rreturnValue.ParameterName = "returnValue";
-            rreturnValue.Direction = ParameterDirection.ReturnValue;
+            OracleParameter returnValue = new OracleParameter();
+            returnValue.ParameterName = "returnValue";
+            returnValue.Direction = ParameterDirection.ReturnValue;
             if (IsStoredProcedure)
             {
-                ((OracleCommand)Cmd).Parameters.Add(rreturnValue);
+                ((OracleCommand)Cmd).Parameters.Add(returnValue);
             }
         }
     }

@@ -39,10 +39,10 @@ namespace DBUtility.Data
                 ((SqlCommand)Cmd).Parameters.AddWithValue(e.Key.ToString(), e.Value);
             }
             // Added last so it follows every caller parameter in the collection.
-            SqlParameter rreturnValue = new SqlParameter();
-            rreturnValue.ParameterName = "returnValue";
-            rreturnValue.Direction = ParameterDirection.ReturnValue;
-            ((SqlCommand)Cmd).Parameters.Add(rreturnValue);
+            SqlParameter returnValue = new SqlParameter();
+            returnValue.ParameterName = "returnValue";
+            returnValue.Direction = ParameterDirection.ReturnValue;
+            ((SqlCommand)Cmd).Parameters.Add(returnValue);
         }
     }
 }
