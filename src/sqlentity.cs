@@ -37,7 +37,7 @@ namespace DBUtility.Data
             if (ht != null)
             {
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(string.Format("<?xml version=\"1.0\" ?><Params></Params>"));
+                xmlDoc.LoadXml("<?xml version=\"1.0\" ?><Params></Params>");
                 XmlElement rootElement = xmlDoc.SelectSingleNode("Params") as XmlElement;
                 // Hashtable order is unspecified, so element order can differ between runs.
                 foreach (object k in ht.Keys)
@@ -48,7 +48,7 @@ namespace DBUtility.Data
                     tmpElement.SetAttribute("value", System.Convert.ToString(ht[k]));
                     rootElement.AppendChild(tmpElement);
                 }
-                return xmlDoc.OuterXml.ToString();
+                return xmlDoc.OuterXml;
             }
             return string.Empty;
         }
