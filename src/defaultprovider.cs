@@ -118,7 +118,7 @@ namespace DBUtility.Data
             // get parameters set, even with no CommandParams, so the return-value parameter is
             // added for RunSql to read.
             Cmd.Parameters.Clear();
-            if (m_CommandParams != null || m_IsStoredProcedure == true)
+            if (m_CommandParams != null || m_IsStoredProcedure)
             {
                 SetParams();
             }
@@ -235,7 +235,7 @@ namespace DBUtility.Data
         
 		#endregion
 
-		#region SQL执行执件
+		#region SQL执行事件
 
 		public event OnRunSqlHandler OnRunSql;
 
